@@ -1660,7 +1660,7 @@ public class GameMgr : MonoBehaviour
                         divList.Add(dVal);
                         if (divList.Count == 2) { flg = false; break; }
 
-                        int tValue = divList[UnityEngine.Random.Range(0, divList.Count)];
+                        tValue = divList[UnityEngine.Random.Range(0, divList.Count)];
                         calcList[i + 2] = tValue;
 
                         dVal = dVal / tValue;

@@ -862,7 +862,7 @@ public class GameMgr : MonoBehaviour
             else
             {
                 soundMgr.bgmKbn = 0;
-                soundMgr.playSE(SoundMgr.GAME_BGM);
+                soundMgr.playBGM();
             }
             setSetting("BGM",true);
         }
@@ -1730,7 +1730,8 @@ public class GameMgr : MonoBehaviour
 
         for (int i = 0; i < calcList.Count; i++)
         {
-            if (calcList[i] == -90 || calcList[i] == -91 || calcList[i] == -92 || calcList[i] == -93 || calcList[i] == -94)
+            // 記号は奇数番目（答えが記号のコードと同じ値のこともある）
+            if (i % 2 == 1)
             {
                 testList.Add(calcList[i]);
             }

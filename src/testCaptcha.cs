@@ -45,6 +45,7 @@ public class testCaptcha : MonoBehaviour {
         // same second write to one file.
         string aaa = thisDay.ToString("MMddHHmmss");
         string filename = "E:/アプリ/!Unity/!1984/計算/SS/" + aaa + ".png";
+        System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(filename));
         System.IO.File.WriteAllBytes(filename, bytes);
         cam.targetTexture = null;
         cam.backgroundColor = backgroundColor;

@@ -1578,6 +1578,7 @@ public class GameMgr : MonoBehaviour
         {
             flg = true;
             calcList.Clear();
+            lastVal2 = -1;
 
             int tempMax = 1000;
             if (selMaxLevel == 0) { tempMax = 10; } 

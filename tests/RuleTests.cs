@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -149,5 +150,17 @@ public class RuleTests : Play
         Assert.Equal("9999", string.Concat(Game.stageNoTexts.Select(t => t.text)));
         Assert.Equal(9999, PlayerPrefs.GetInt("DATA_CLEAR_COUNT", 0));
         Assert.True(Game.resBgImg.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void PuzzlesWithOnlyMultiplicationKeepComing()
+    {
+        StartPuzzle(4, "0,0,1,0");
+        Task skips = Task.Run(() =>
+        {
+            for (int i = 0; i < 60; i++) Tap("SKIP", 3);
+        });
+        Assert.True(skips.Wait(TimeSpan.FromSeconds(30)), "making a puzzle hung");
+        Assert.All(Answer.Where(t => !IsDigit(t) && t != "=" && t != "-"), t => Assert.Equal("×", t));
     }
 }

@@ -22,6 +22,7 @@ public class Scene
     readonly List<GameObject> ui = new List<GameObject>();
     readonly List<BtnMgr> buttons = new List<BtnMgr>();
     readonly Dictionary<Button, Action> clicks = new Dictionary<Button, Action>();
+    readonly Dictionary<GameObject, string> meanwhile = new Dictionary<GameObject, string>();
     int frames;
 
     public Scene()
@@ -189,6 +190,10 @@ public class Scene
             Engine.Step(1f / FramesPerSecond);
             frames++;
             canvas.localScale = Vector3.one * game.scaleValue;
+            foreach ((GameObject o, string value) in Visible())
+            {
+                meanwhile[o] = value;
+            }
         }
     }
 
@@ -255,17 +260,31 @@ public class Scene
         return true;
     }
 
-    /// <summary>The visible images and texts on screen, a line each, from top to bottom.</summary>
+    /// <summary>
+    /// The visible images and texts on screen, a line each, from top to bottom, after those that
+    /// were shown since the last screen and are gone, such as a message or an effect.
+    /// </summary>
     public string Screen()
     {
-        IEnumerable<string> rows = ui
-            .Where(o => o.activeInHierarchy && OnScreen(o.transform.position))
-            .Select(o => (o, value: Describe(o)))
-            .Where(r => r.value != null)
+        List<(GameObject o, string value)> now = Visible()
             .OrderByDescending(r => Math.Round(r.o.transform.position.y))
-            .ThenBy(r => r.o.transform.position.x)
-            .Select(r => r.o.name.PadRight(22) + r.value);
-        return $"--- screen at {Seconds:0.0} s ---\n" + string.Join("\n", rows);
+            .ThenBy(r => r.o.transform.position.x).ToList();
+        List<string> gone = meanwhile.Where(m => !now.Any(n => n.o == m.Key)).Select(m => Row(m.Key, m.Value)).ToList();
+        meanwhile.Clear();
+        string screen = $"--- screen at {Seconds:0.0} s ---\n" + string.Join("\n", now.Select(r => Row(r.o, r.value)));
+        return gone.Count == 0 ? screen : "--- shown meanwhile ---\n" + string.Join("\n", gone) + "\n" + screen;
+    }
+
+    IEnumerable<(GameObject o, string value)> Visible()
+    {
+        return ui.Where(o => o.activeInHierarchy && OnScreen(o.transform.position))
+            .Select(o => (o, value: Describe(o)))
+            .Where(r => r.value != null);
+    }
+
+    static string Row(GameObject o, string value)
+    {
+        return o.name.PadRight(22) + value;
     }
 
     static string Describe(GameObject o)

@@ -123,6 +123,7 @@ public class JobTests : Play
         Assert.Equal("0002", Digits);
         Assert.Equal(2, PlayerPrefs.GetInt("DATA_CLEAR_COUNT", 0));
         Assert.Contains("sound: correct", Output);
+        Assert.Matches("--- shown meanwhile ---(\n.*)*\ncorrect +correct\n", scene.Screen());
         Assert.True(Game.resBgImg.gameObject.activeSelf);
         Assert.Equal(0, Game.laneUpImg2.transform.localPosition.x);
     }

@@ -73,7 +73,7 @@ namespace UnityEngine
             {
                 if (dataPath == null)
                 {
-                    dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "panel-puzzle");
+                    dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "panel-puzzle");
                     Directory.CreateDirectory(dataPath);
                 }
                 return dataPath;

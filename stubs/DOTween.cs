@@ -119,6 +119,7 @@ namespace DG.Tweening
             return Insert(duration, null, callback);
         }
 
+        /// <summary>Plays back and forth without end: the game asks for no other loop.</summary>
         public Sequence SetLoops(int loops, LoopType loopType)
         {
             yoyo = true;

@@ -22,7 +22,7 @@ namespace UnityEngine
         public void Play()
         {
             isPlaying = true;
-            Console.WriteLine("sound: " + (clip != null ? clip.name : gameObject.name));
+            Console.WriteLine("sound: " + clip.name);
         }
 
         public void Stop()

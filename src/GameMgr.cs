@@ -1164,7 +1164,7 @@ public class GameMgr : MonoBehaviour
         {
             ArmMgr tArmMgr = armMgrArray[inputIndex];
 
-            Vector3 tPoint = tPanelMgr.gameObject.transform.position + new Vector3(0, 35, 0);
+            Vector3 tPoint = tPanelMgr.gameObject.transform.position + new Vector3(0, 35 * scaleValue, 0);
             tArmMgr.kyubanImg.gameObject.transform.position = tPoint;
 
             tArmMgr.tPanelMgr = tPanelMgr;
@@ -1880,6 +1880,8 @@ public class GameMgr : MonoBehaviour
         twCam.targetTexture = null;
         twCam.backgroundColor = backgroundColor;
         twCam.clearFlags = clearFlags;
+        RenderTexture.active = null;
+        Destroy(rt);
 
 
 

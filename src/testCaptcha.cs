@@ -44,12 +44,14 @@ public class testCaptcha : MonoBehaviour {
         // Names hold the month, day and time to the second but no year, so two captures in the
         // same second write to one file.
         string aaa = thisDay.ToString("MMddHHmmss");
-        string filename = "E:/アプリ/!Unity/!1984/計算/SS/" + aaa + ".png";
+        string filename = Application.persistentDataPath + "/SS/" + aaa + ".png";
         System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(filename));
         System.IO.File.WriteAllBytes(filename, bytes);
         cam.targetTexture = null;
         cam.backgroundColor = backgroundColor;
         cam.clearFlags = clearFlags;
+        RenderTexture.active = null;
+        Object.Destroy(rt);
     }
    
 }

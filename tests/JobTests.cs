@@ -266,6 +266,7 @@ public class JobTests : Play
         Assert.Contains("share: Brain puzzle that you can play", Output);
         Assert.Contains("image: " + png + " (" + new FileInfo(png).Length + " bytes)", Output);
         Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(png).Take(4));
+        Assert.Null(RenderTexture.active);
     }
 
     [Fact]
@@ -351,12 +352,11 @@ public class JobTests : Play
     [Fact]
     public void KeyASavesTheCameraPictureInItsFolder()
     {
-        string folder = Path.GetFullPath("E:/アプリ/!Unity/!1984/計算/SS");
         Launch();
         scene.Key(KeyCode.A);
         scene.Run(1);
-        byte[][] pictures = Directory.GetFiles(folder, "*.png").Select(File.ReadAllBytes).ToArray();
-        Directory.Delete(Path.GetFullPath("E:"), true);
+        byte[][] pictures = Directory.GetFiles(Path.Combine(saves, "SS"), "*.png").Select(File.ReadAllBytes).ToArray();
+        Assert.Null(RenderTexture.active);
         Assert.Single(pictures);
         Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, pictures[0].Take(4));
     }

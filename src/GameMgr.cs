@@ -222,14 +222,14 @@ public class GameMgr : MonoBehaviour
             scaleValue = Screen.height / 1136f;
         }
 
-        string hugoData = PlayerPrefs.GetString("DATA_HUGO_LEVEL", "1,1,0,0");
+        string hugoData = PlayerPrefs.GetString(Const.DATA_HUGO_LEVEL, "1,1,0,0");
         string[] hugoArray = hugoData.Split(',');
         selHugoArray = new int[] { int.Parse(hugoArray[0]),
                                    int.Parse(hugoArray[1]),
                                    int.Parse(hugoArray[2]),
                                    int.Parse(hugoArray[3])};
-        selMaxLevel = PlayerPrefs.GetInt("DATA_MAX_LEVEL", 0);
-        selStageLevel = PlayerPrefs.GetInt("DATA_STAGE_LEVEL", 0);
+        selMaxLevel = PlayerPrefs.GetInt(Const.DATA_MAX_LEVEL, 0);
+        selStageLevel = PlayerPrefs.GetInt(Const.DATA_STAGE_LEVEL, 0);
 
         soundMgr.initAction();
         setSetting("BGM",false);
@@ -239,8 +239,8 @@ public class GameMgr : MonoBehaviour
         setSetting("KIGO", false);
 
 
-        clearCount = PlayerPrefs.GetInt("DATA_CLEAR_COUNT", 1);
-        playCount = PlayerPrefs.GetInt("DATA_PLAY_COUNT", 0);
+        clearCount = PlayerPrefs.GetInt(Const.DATA_CLEAR_COUNT, 1);
+        playCount = PlayerPrefs.GetInt(Const.DATA_PLAY_COUNT, 0);
         string clearCountStr = clearCount.ToString("0000");
         for (int i = 0; i < 4; i++)
         {
@@ -252,33 +252,33 @@ public class GameMgr : MonoBehaviour
         armParentObj.gameObject.transform.localPosition = new Vector2(-700, 0);
         settingLayer.gameObject.transform.localPosition = new Vector2(-700, 0);
 
-        laneUpImg1.gameObject.transform.localPosition = new Vector2(-700, -158);
-        laneUpImg2.gameObject.transform.localPosition = new Vector2(-700, -158);
-        laneUpImg3.gameObject.transform.localPosition = new Vector2(-700, -158);
-        laneDownImg1.gameObject.transform.localPosition = new Vector2(-700, -380);
-        laneDownImg2.gameObject.transform.localPosition = new Vector2(-700, -380);
-        laneDownImg3.gameObject.transform.localPosition = new Vector2(-700, -380);
+        laneUpImg1.gameObject.transform.localPosition = new Vector2(-Const.LANE_WIDTH, Const.LANE_UP_HEIGHT);
+        laneUpImg2.gameObject.transform.localPosition = new Vector2(-Const.LANE_WIDTH, Const.LANE_UP_HEIGHT);
+        laneUpImg3.gameObject.transform.localPosition = new Vector2(-Const.LANE_WIDTH, Const.LANE_UP_HEIGHT);
+        laneDownImg1.gameObject.transform.localPosition = new Vector2(-Const.LANE_WIDTH, Const.LANE_DOWN_HEIGHT);
+        laneDownImg2.gameObject.transform.localPosition = new Vector2(-Const.LANE_WIDTH, Const.LANE_DOWN_HEIGHT);
+        laneDownImg3.gameObject.transform.localPosition = new Vector2(-Const.LANE_WIDTH, Const.LANE_DOWN_HEIGHT);
 
         descBgImg.gameObject.transform.localScale = Vector2.one * 0.5f;
         descBtn.gameObject.SetActive(false);
 
         resBgImg.gameObject.SetActive(false);
 
-        stInitGame = PlayerPrefs.GetInt("DATA_INIT_GAME", 0);
-        stInitSetting = PlayerPrefs.GetInt("DATA_INIT_SETTING", 0);
+        stInitGame = PlayerPrefs.GetInt(Const.DATA_INIT_GAME, 0);
+        stInitSetting = PlayerPrefs.GetInt(Const.DATA_INIT_SETTING, 0);
 
         correctImg.gameObject.SetActive(false);
 
         // エリア移動
         Sequence seq = DOTween.Sequence();
         seq.Append(initObj.gameObject.transform.DOLocalMoveX(0, laneMoveTime));
-        if (PlayerPrefs.GetInt("DATA_INIT_TITLE", 0) == 0)
+        if (PlayerPrefs.GetInt(Const.DATA_INIT_TITLE, 0) == 0)
         {
             seq.AppendInterval(0.5f);
             seq.AppendCallback(() =>
             {
                 blockImg.gameObject.SetActive(false);
-                PlayerPrefs.SetInt("DATA_INIT_TITLE", 1);
+                PlayerPrefs.SetInt(Const.DATA_INIT_TITLE, 1);
                 StartCoroutine(openDescAnime("HOWTO"));
             });
         }
@@ -301,11 +301,11 @@ public class GameMgr : MonoBehaviour
             sBgmIconImg.sprite = soundSps[soundMgr.bgmKbn];
             if (soundMgr.bgmKbn == 0)
             {
-                sBgmImg.sprite = boxSps[5];
+                sBgmImg.sprite = boxSps[Const.BOX_SETTING_SOUND];
             }
             else
             {
-                sBgmImg.sprite = boxSps[3];
+                sBgmImg.sprite = boxSps[Const.BOX_KOTEI];
             }
             if (saveFlg) { soundMgr.saveSound("BGM"); }
         }
@@ -314,11 +314,11 @@ public class GameMgr : MonoBehaviour
             sSeIconImg.sprite = soundSps[soundMgr.seKbn];
             if (soundMgr.seKbn == 0)
             {
-                sSeImg.sprite = boxSps[5];
+                sSeImg.sprite = boxSps[Const.BOX_SETTING_SOUND];
             }
             else
             {
-                sSeImg.sprite = boxSps[3];
+                sSeImg.sprite = boxSps[Const.BOX_KOTEI];
             }
             if (saveFlg) { soundMgr.saveSound("SE"); }
         }
@@ -336,7 +336,7 @@ public class GameMgr : MonoBehaviour
 
             if (saveFlg)
             {
-                PlayerPrefs.SetInt("DATA_MAX_LEVEL", selMaxLevel);
+                PlayerPrefs.SetInt(Const.DATA_MAX_LEVEL, selMaxLevel);
             }
         }
         else if (name == "STAGE_LEVEL")
@@ -345,7 +345,7 @@ public class GameMgr : MonoBehaviour
 
             if (saveFlg)
             {
-                PlayerPrefs.SetInt("DATA_STAGE_LEVEL", selStageLevel);
+                PlayerPrefs.SetInt(Const.DATA_STAGE_LEVEL, selStageLevel);
             }
         }
         else if (name == "KIGO")
@@ -354,11 +354,11 @@ public class GameMgr : MonoBehaviour
             {
                 if (selHugoArray[i] == 0)
                 {
-                    sKigoImgs[i].sprite = boxSps[3];
+                    sKigoImgs[i].sprite = boxSps[Const.BOX_KOTEI];
                 }
                 else
                 {
-                    sKigoImgs[i].sprite = boxSps[4];
+                    sKigoImgs[i].sprite = boxSps[Const.BOX_SETTING_KIGO];
                 }
             }
 
@@ -368,7 +368,7 @@ public class GameMgr : MonoBehaviour
                                    selHugoArray[1] + "," +
                                    selHugoArray[2] + "," +
                                    selHugoArray[3];
-                PlayerPrefs.SetString("DATA_HUGO_LEVEL", hugoData);
+                PlayerPrefs.SetString(Const.DATA_HUGO_LEVEL, hugoData);
             }
         }
     }
@@ -390,7 +390,7 @@ public class GameMgr : MonoBehaviour
         {
             boxHintFrameImgs[i].gameObject.SetActive(false);
             boxHintFrameImgs[i].gameObject.transform.localScale = Vector2.one;
-            boxHintFrameImgs[i].color = Const.ColorConverter("#ECEEF1");
+            boxHintFrameImgs[i].color = Const.ColorConverter(Const.COLOR_WHITE);
             boxHintTexts[i].gameObject.SetActive(false);
             boxHintTexts[i].gameObject.transform.localScale = Vector2.one * 0.5f;
             if (i < shikiList.Count)
@@ -456,7 +456,7 @@ public class GameMgr : MonoBehaviour
             {// パスル
                 // 操作領域なしで始まるパネルかどうかの判定
                 bool initFlg = false;
-                if (shikiList[i] == -94)
+                if (shikiList[i] == Const.HUGO_EQUAL)
                 {
                     yFlg = true;
                     if (selStageLevel == 0 || selStageLevel == 1 || selStageLevel == 2 || selStageLevel == 3)
@@ -464,7 +464,7 @@ public class GameMgr : MonoBehaviour
                         initFlg = true;
                     }
                 }
-                else if ((shikiList[i] == -90 || shikiList[i] == -91 || shikiList[i] == -92 || shikiList[i] == -93))
+                else if (shikiList[i] == Const.HUGO_PLUS || shikiList[i] == Const.HUGO_MINUS || shikiList[i] == Const.HUGO_MULTI || shikiList[i] == Const.HUGO_DIV)
                 {
                     if (selStageLevel == 0 || selStageLevel == 2)
                     {
@@ -527,27 +527,27 @@ public class GameMgr : MonoBehaviour
                     sr.gameObject.SetActive(true);
                     if (i < 5)
                     {
-                        panelMgr.gameObject.transform.localPosition = new Vector2(-270 + i * 120, -99);
+                        panelMgr.gameObject.transform.localPosition = new Vector2(-270 + i * 120, Const.PANEL_UP_HEIGHT);
                     }
                     else
                     {
-                        panelMgr.gameObject.transform.localPosition = new Vector2(-210 + (i - 5) * 120, -230);
+                        panelMgr.gameObject.transform.localPosition = new Vector2(-210 + (i - 5) * 120, Const.PANEL_DOWN_HEIGHT);
                     }
 
-                    if (shikiList[panelIndex] == -94)
+                    if (shikiList[panelIndex] == Const.HUGO_EQUAL)
                     {
-                        panelMgr.panelImg.sprite = boxSps[2];
-                        twSpriteRenderers[panelIndex].sprite = boxSps[2];
+                        panelMgr.panelImg.sprite = boxSps[Const.BOX_EQUAL];
+                        twSpriteRenderers[panelIndex].sprite = boxSps[Const.BOX_EQUAL];
                     }
                     else if (shikiList[panelIndex] < 0)
                     {
-                        panelMgr.panelImg.sprite = boxSps[1];
-                        twSpriteRenderers[panelIndex].sprite = boxSps[1];
+                        panelMgr.panelImg.sprite = boxSps[Const.BOX_KIGO];
+                        twSpriteRenderers[panelIndex].sprite = boxSps[Const.BOX_KIGO];
                     }
                     else
                     {
-                        panelMgr.panelImg.sprite = boxSps[0];
-                        twSpriteRenderers[panelIndex].sprite = boxSps[0];
+                        panelMgr.panelImg.sprite = boxSps[Const.BOX_NUM];
+                        twSpriteRenderers[panelIndex].sprite = boxSps[Const.BOX_NUM];
                     }
 
                     hintArray[panelIndex] = 0;
@@ -559,9 +559,9 @@ public class GameMgr : MonoBehaviour
                         = boxImgs[panelIndex].gameObject.transform.localPosition;
 
                     panelMgr.panelBtn.gameObject.SetActive(false);
-                    panelMgr.panelImg.sprite = boxSps[3];
+                    panelMgr.panelImg.sprite = boxSps[Const.BOX_KOTEI];
                     twSpriteRenderers[panelIndex].gameObject.SetActive(true);
-                    twSpriteRenderers[panelIndex].sprite = boxSps[3];
+                    twSpriteRenderers[panelIndex].sprite = boxSps[Const.BOX_KOTEI];
 
                     ArmMgr armMgr = armMgrArray[panelIndex];
 
@@ -597,23 +597,23 @@ public class GameMgr : MonoBehaviour
                 panelMgr.val = tempValue;
                 panelMgr.isSel = false;
 
-                if (tempValue == -90) {
+                if (tempValue == Const.HUGO_PLUS) {
                     panelMgr.panelText.text = "+";
                     twTextMeshs[panelIndex].text = "+";
                 }
-                else if (tempValue == -91) {
+                else if (tempValue == Const.HUGO_MINUS) {
                     panelMgr.panelText.text = "-";
                     twTextMeshs[panelIndex].text = "-";
                 }
-                else if (tempValue == -92) {
+                else if (tempValue == Const.HUGO_MULTI) {
                     panelMgr.panelText.text = "×";
                     twTextMeshs[panelIndex].text = "×";
                 }
-                else if (tempValue == -93) {
+                else if (tempValue == Const.HUGO_DIV) {
                     panelMgr.panelText.text = "÷";
                     twTextMeshs[panelIndex].text = "÷";
                 }
-                else if (tempValue == -94) {
+                else if (tempValue == Const.HUGO_EQUAL) {
                     panelMgr.panelText.text = "=";
                     twTextMeshs[panelIndex].text = "=";
                 }
@@ -637,29 +637,29 @@ public class GameMgr : MonoBehaviour
             if (hintArray[i] == 0)
             {
                 int tempValue = shikiList[panelList[crot]];
-                if (tempValue == -90) {
+                if (tempValue == Const.HUGO_PLUS) {
                     twTextMeshs[i].text = "+";  
-                    twSpriteRenderers[i].sprite = boxSps[1];
+                    twSpriteRenderers[i].sprite = boxSps[Const.BOX_KIGO];
                 }
-                else if (tempValue == -91) {
+                else if (tempValue == Const.HUGO_MINUS) {
                     twTextMeshs[i].text = "-";
-                    twSpriteRenderers[i].sprite = boxSps[1];
+                    twSpriteRenderers[i].sprite = boxSps[Const.BOX_KIGO];
                 }
-                else if (tempValue == -92) {
+                else if (tempValue == Const.HUGO_MULTI) {
                     twTextMeshs[i].text = "×";
-                    twSpriteRenderers[i].sprite = boxSps[1];
+                    twSpriteRenderers[i].sprite = boxSps[Const.BOX_KIGO];
                 }
-                else if (tempValue == -93) {
+                else if (tempValue == Const.HUGO_DIV) {
                     twTextMeshs[i].text = "÷";
-                    twSpriteRenderers[i].sprite = boxSps[1];
+                    twSpriteRenderers[i].sprite = boxSps[Const.BOX_KIGO];
                 }
-                else if (tempValue == -94) {
+                else if (tempValue == Const.HUGO_EQUAL) {
                     twTextMeshs[i].text = "=";
-                    twSpriteRenderers[i].sprite = boxSps[2];
+                    twSpriteRenderers[i].sprite = boxSps[Const.BOX_EQUAL];
                 }
                 else {
                     twTextMeshs[i].text = tempValue.ToString();
-                    twSpriteRenderers[i].sprite = boxSps[0];
+                    twSpriteRenderers[i].sprite = boxSps[Const.BOX_NUM];
                     
                 }
                 crot++;
@@ -679,23 +679,23 @@ public class GameMgr : MonoBehaviour
     {
         panelParentObj.gameObject.transform.DOLocalMoveX(0, laneMoveTime).SetEase(Ease.InOutSine);
         armParentObj.gameObject.transform.DOLocalMoveX(0, laneMoveTime).SetEase(Ease.InOutSine);
-        laneUpImg3.gameObject.transform.DOLocalMoveX(700, laneMoveTime).SetEase(Ease.InOutSine);
-        laneDownImg3.gameObject.transform.DOLocalMoveX(700, laneMoveTime).SetEase(Ease.InOutSine);
+        laneUpImg3.gameObject.transform.DOLocalMoveX(Const.LANE_WIDTH, laneMoveTime).SetEase(Ease.InOutSine);
+        laneDownImg3.gameObject.transform.DOLocalMoveX(Const.LANE_WIDTH, laneMoveTime).SetEase(Ease.InOutSine);
         laneUpImg1.gameObject.transform.DOLocalMoveX(0, laneMoveTime).SetEase(Ease.InOutSine);
         laneDownImg1.gameObject.transform.DOLocalMoveX(0, laneMoveTime).SetEase(Ease.InOutSine);
-        laneDownImg1Sub.gameObject.transform.localPosition = new Vector2(-700, -380);
+        laneDownImg1Sub.gameObject.transform.localPosition = new Vector2(-Const.LANE_WIDTH, Const.LANE_DOWN_HEIGHT);
         laneDownImg1Sub.gameObject.SetActive(false);
         yield return new WaitForSeconds(laneMoveTime);
 
-        laneUpImg2.gameObject.transform.localPosition = new Vector2(-700, -158);
-        laneDownImg2.gameObject.transform.localPosition = new Vector2(-700, -380);
-        laneUpImg3.gameObject.transform.localPosition = new Vector2(-700, -158);
-        laneDownImg3.gameObject.transform.localPosition = new Vector2(-700, -380);
+        laneUpImg2.gameObject.transform.localPosition = new Vector2(-Const.LANE_WIDTH, Const.LANE_UP_HEIGHT);
+        laneDownImg2.gameObject.transform.localPosition = new Vector2(-Const.LANE_WIDTH, Const.LANE_DOWN_HEIGHT);
+        laneUpImg3.gameObject.transform.localPosition = new Vector2(-Const.LANE_WIDTH, Const.LANE_UP_HEIGHT);
+        laneDownImg3.gameObject.transform.localPosition = new Vector2(-Const.LANE_WIDTH, Const.LANE_DOWN_HEIGHT);
         blockImg.gameObject.SetActive(false);
 
         if (stInitGame == 0)
         {
-            PlayerPrefs.SetInt("DATA_INIT_GAME", 1);
+            PlayerPrefs.SetInt(Const.DATA_INIT_GAME, 1);
             StartCoroutine(openDescAnime("INIT_GAME"));
             stInitGame = 1;
         }
@@ -715,8 +715,8 @@ public class GameMgr : MonoBehaviour
         else if (kbn == "NORMAL") {
             panelParentObj.gameObject.transform.DOLocalMoveX(700, laneMoveTime).SetEase(Ease.InOutSine);
             armParentObj.gameObject.transform.DOLocalMoveX(700, laneMoveTime).SetEase(Ease.InOutSine);
-            laneUpImg2.gameObject.transform.DOLocalMoveX(700, laneMoveTime).SetEase(Ease.InOutSine);
-            laneDownImg2.gameObject.transform.DOLocalMoveX(700, laneMoveTime).SetEase(Ease.InOutSine);
+            laneUpImg2.gameObject.transform.DOLocalMoveX(Const.LANE_WIDTH, laneMoveTime).SetEase(Ease.InOutSine);
+            laneDownImg2.gameObject.transform.DOLocalMoveX(Const.LANE_WIDTH, laneMoveTime).SetEase(Ease.InOutSine);
         }
         else if (kbn == "REFRESH") {
             settingLayer.gameObject.transform.DOLocalMoveX(700, laneMoveTime).SetEase(Ease.InOutSine);
@@ -724,8 +724,8 @@ public class GameMgr : MonoBehaviour
         else if (kbn == "SKIP") {
             panelParentObj.gameObject.transform.DOLocalMoveX(700, laneMoveTime).SetEase(Ease.InOutSine);
             armParentObj.gameObject.transform.DOLocalMoveX(700, laneMoveTime).SetEase(Ease.InOutSine);
-            laneUpImg1.gameObject.transform.DOLocalMoveX(700, laneMoveTime).SetEase(Ease.InOutSine);
-            laneDownImg1.gameObject.transform.DOLocalMoveX(700, laneMoveTime).SetEase(Ease.InOutSine);
+            laneUpImg1.gameObject.transform.DOLocalMoveX(Const.LANE_WIDTH, laneMoveTime).SetEase(Ease.InOutSine);
+            laneDownImg1.gameObject.transform.DOLocalMoveX(Const.LANE_WIDTH, laneMoveTime).SetEase(Ease.InOutSine);
         }
 
         laneUpImg3.gameObject.transform.DOLocalMoveX(0, laneMoveTime).SetEase(Ease.InOutSine);
@@ -734,8 +734,8 @@ public class GameMgr : MonoBehaviour
 
         armParentObj.gameObject.transform.localPosition = new Vector2(-700, 0);
 
-        laneUpImg1.gameObject.transform.localPosition = new Vector2(-700, -158);
-        laneDownImg1.gameObject.transform.localPosition = new Vector2(-700, -380);
+        laneUpImg1.gameObject.transform.localPosition = new Vector2(-Const.LANE_WIDTH, Const.LANE_UP_HEIGHT);
+        laneDownImg1.gameObject.transform.localPosition = new Vector2(-Const.LANE_WIDTH, Const.LANE_DOWN_HEIGHT);
         yield return new WaitForSeconds(laneMoveTime * 0.5f);
 
         makeStage();
@@ -757,7 +757,7 @@ public class GameMgr : MonoBehaviour
         }
         else if (name == "HINT") {
             // ゲームカウント
-            addPlayCount(2);
+            addPlayCount(Const.AD_COUNT_HINT);
 
             int targetIndex = -1;
             for (int i = 0; i < hintArray.Length; i++)
@@ -773,7 +773,7 @@ public class GameMgr : MonoBehaviour
             boxHintTexts[targetIndex].gameObject.SetActive(true);
             boxHintFrameImgs[targetIndex].gameObject.SetActive(true);
 
-            boxHintFrameImgs[targetIndex].DOColor(Const.ColorConverter("#ECEEF100"),0.5f).SetDelay(0.5f);
+            boxHintFrameImgs[targetIndex].DOColor(Const.ColorConverter(Const.COLOR_WHITE_A),0.5f).SetDelay(0.5f);
 
             Sequence seq = DOTween.Sequence();
             seq.AppendCallback(() => {
@@ -816,14 +816,14 @@ public class GameMgr : MonoBehaviour
             settingLayer.gameObject.transform.DOLocalMoveX(0, laneMoveTime).SetEase(Ease.InOutSine);
             panelParentObj.gameObject.transform.DOLocalMoveX(700, laneMoveTime).SetEase(Ease.InOutSine);
             armParentObj.gameObject.transform.DOLocalMoveX(700, laneMoveTime).SetEase(Ease.InOutSine);
-            laneUpImg1.gameObject.transform.DOLocalMoveX(700, laneMoveTime).SetEase(Ease.InOutSine);
-            laneDownImg1.gameObject.transform.DOLocalMoveX(700, laneMoveTime).SetEase(Ease.InOutSine).OnComplete(
+            laneUpImg1.gameObject.transform.DOLocalMoveX(Const.LANE_WIDTH, laneMoveTime).SetEase(Ease.InOutSine);
+            laneDownImg1.gameObject.transform.DOLocalMoveX(Const.LANE_WIDTH, laneMoveTime).SetEase(Ease.InOutSine).OnComplete(
                 () => {
                     blockImg.gameObject.SetActive(false);
 
                     if (stInitSetting == 0)
                     {
-                        PlayerPrefs.SetInt("DATA_INIT_SETTING", 1);
+                        PlayerPrefs.SetInt(Const.DATA_INIT_SETTING, 1);
                         StartCoroutine(openDescAnime("INIT_SETTING"));
                         stInitSetting = 1;
                     }
@@ -1017,7 +1017,7 @@ public class GameMgr : MonoBehaviour
             setSetting("KIGO",true);
         }
         else if (name == "RES_NEXT") {
-            addPlayCount(5);
+            addPlayCount(Const.AD_COUNT_NEXT);
 
             soundMgr.playSE(SoundMgr.GAME_CLICK);
             StartCoroutine(nextAnime("NORMAL"));
@@ -1037,7 +1037,7 @@ public class GameMgr : MonoBehaviour
         }
         else if (name == "SKIP")
         {
-            addPlayCount(5);
+            addPlayCount(Const.AD_COUNT_NEXT);
 
             soundMgr.playSE(SoundMgr.GAME_BTN);
             StartCoroutine(nextAnime("SKIP"));
@@ -1111,9 +1111,9 @@ public class GameMgr : MonoBehaviour
     void addPlayCount(int val)
     {
         playCount += val;
-        if (playCount >= 35)
+        if (playCount >= Const.AD_COUNT_MAX)
         {
-            playCount -= 35;
+            playCount -= Const.AD_COUNT_MAX;
             Debug.Log("インテ表示");
             if (interstitial.IsLoaded())
             {
@@ -1122,7 +1122,7 @@ public class GameMgr : MonoBehaviour
 
             }
         }
-        PlayerPrefs.SetInt("DATA_PLAY_COUNT",playCount);
+        PlayerPrefs.SetInt(Const.DATA_PLAY_COUNT,playCount);
     }
 
     /*
@@ -1230,7 +1230,7 @@ public class GameMgr : MonoBehaviour
                     }
                     else
                     {
-                        PlayerPrefs.SetInt("DATA_CLEAR_COUNT", clearCount);
+                        PlayerPrefs.SetInt(Const.DATA_CLEAR_COUNT, clearCount);
                     }
                     string clearCountStr = clearCount.ToString("0000");
                     for (int i = 0; i < 4; i++)
@@ -1275,12 +1275,12 @@ public class GameMgr : MonoBehaviour
             if (tempIndex < 5)
             {
                 toY = 100;
-                target = new Vector2(-270 + tempIndex * 120, -99);
+                target = new Vector2(-270 + tempIndex * 120, Const.PANEL_UP_HEIGHT);
             }
             else
             {
                 toY = -50;
-                target = new Vector2(-210 + (tempIndex - 5) * 120, -230);
+                target = new Vector2(-210 + (tempIndex - 5) * 120, Const.PANEL_DOWN_HEIGHT);
             }
 
             if (inputIndex != -1)
@@ -1365,12 +1365,12 @@ public class GameMgr : MonoBehaviour
 
         yield return new WaitForSeconds(0.5f);
 
-        laneUpImg1.gameObject.transform.DOLocalMoveX(700, laneMoveTime).SetEase(Ease.InOutSine);
+        laneUpImg1.gameObject.transform.DOLocalMoveX(Const.LANE_WIDTH, laneMoveTime).SetEase(Ease.InOutSine);
 
         laneUpImg2.gameObject.transform.DOLocalMoveX(0, laneMoveTime).SetEase(Ease.InOutSine);
 
         yield return new WaitForSeconds(0.5f);
-        laneDownImg1.gameObject.transform.DOLocalMoveX(700, laneMoveTime).SetEase(Ease.InOutSine);
+        laneDownImg1.gameObject.transform.DOLocalMoveX(Const.LANE_WIDTH, laneMoveTime).SetEase(Ease.InOutSine);
         laneDownImg2.gameObject.transform.DOLocalMoveX(0, laneMoveTime).SetEase(Ease.InOutSine);
         yield return new WaitForSeconds(laneMoveTime);
 
@@ -1388,7 +1388,7 @@ public class GameMgr : MonoBehaviour
         {
             // 影の表示
             touchEffectObj.gameObject.transform.localScale = Vector2.zero;
-            touchEffectObj.color = Const.ColorConverter("#ECEEF1");
+            touchEffectObj.color = Const.ColorConverter(Const.COLOR_WHITE);
             touchEffectObj.gameObject.transform.position
                 = Input.mousePosition;
             if (tSeq != null && tSeq.IsPlaying())
@@ -1397,7 +1397,7 @@ public class GameMgr : MonoBehaviour
             }
             tSeq = DOTween.Sequence();
             tSeq.Append(touchEffectObj.gameObject.transform.DOScale(1.5f, 0.5f));
-            tSeq.Join(touchEffectObj.DOColor(Const.ColorConverter("#ECEEF100"), 0.3f).SetDelay(0.2f));
+            tSeq.Join(touchEffectObj.DOColor(Const.ColorConverter(Const.COLOR_WHITE_A), 0.3f).SetDelay(0.2f));
 
             tSeq.Play();
         }
@@ -1408,19 +1408,19 @@ public class GameMgr : MonoBehaviour
         incorrectText.text = mess;
 
         laneDownImg1Sub.gameObject.SetActive(true);
-        laneDownImg1.gameObject.transform.DOLocalMoveX(700, laneMoveTime).SetEase(Ease.InOutSine);
+        laneDownImg1.gameObject.transform.DOLocalMoveX(Const.LANE_WIDTH, laneMoveTime).SetEase(Ease.InOutSine);
         laneDownImg1Sub.gameObject.transform.DOLocalMoveX(0, laneMoveTime).SetEase(Ease.InOutSine);
         yield return new WaitForSeconds(laneMoveTime);
         soundMgr.playSE(SoundMgr.GAME_INCORRECT);
 
         yield return new WaitForSeconds(1);
 
-        laneDownImg1.gameObject.transform.localPosition = new Vector2(-700, -380);
+        laneDownImg1.gameObject.transform.localPosition = new Vector2(-Const.LANE_WIDTH, Const.LANE_DOWN_HEIGHT);
         laneDownImg1.gameObject.transform.DOLocalMoveX(0, laneMoveTime).SetEase(Ease.InOutSine);
-        laneDownImg1Sub.gameObject.transform.DOLocalMoveX(700, laneMoveTime).SetEase(Ease.InOutSine);
+        laneDownImg1Sub.gameObject.transform.DOLocalMoveX(Const.LANE_WIDTH, laneMoveTime).SetEase(Ease.InOutSine);
         yield return new WaitForSeconds(laneMoveTime);
 
-        laneDownImg1Sub.gameObject.transform.localPosition = new Vector2(-700, -380);
+        laneDownImg1Sub.gameObject.transform.localPosition = new Vector2(-Const.LANE_WIDTH, Const.LANE_DOWN_HEIGHT);
         laneDownImg1Sub.gameObject.SetActive(false);
 
     }
@@ -1436,7 +1436,7 @@ public class GameMgr : MonoBehaviour
         /* 条件チェック */
         if (panels[0] < 0)
         {
-            if (panels[0] != -91)
+            if (panels[0] != Const.HUGO_MINUS)
             {
                 StartCoroutine(incorrectAnime(alertStrArray[0]));
                 return false;
@@ -1455,14 +1455,14 @@ public class GameMgr : MonoBehaviour
         {
             if (panels[i] < 0 && panels[i + 1] < 0)
             {
-                if (panels[i] != -94 || panels[i + 1] != -91)
+                if (panels[i] != Const.HUGO_EQUAL || panels[i + 1] != Const.HUGO_MINUS)
                 {
                     StartCoroutine(incorrectAnime(alertStrArray[2]));
                     return false;
                 }
             }
 
-            if (panels[i] == -93 && panels[i + 1] == 0)
+            if (panels[i] == Const.HUGO_DIV && panels[i + 1] == 0)
             {
                 StartCoroutine(incorrectAnime(alertStrArray[3]));
                 return false;
@@ -1471,14 +1471,14 @@ public class GameMgr : MonoBehaviour
             if (equalIndex != -1 && panels[i] < 0)
             {
                 if ((i != equalIndex + 1)
-                    || panels[i] != -91)
+                    || panels[i] != Const.HUGO_MINUS)
                 {
                     StartCoroutine(incorrectAnime(alertStrArray[4]));
                     return false;
                 }
             }
 
-            if (panels[i] == -94)
+            if (panels[i] == Const.HUGO_EQUAL)
             {
                 equalIndex = i;
             }
@@ -1489,7 +1489,7 @@ public class GameMgr : MonoBehaviour
 
         for (int i = 0; i < inputArray.Length; i++)
         {
-            if (panels[i] == -94)
+            if (panels[i] == Const.HUGO_EQUAL)
             {
                 rightFirstIndex = i + 1;
                 break;
@@ -1511,14 +1511,14 @@ public class GameMgr : MonoBehaviour
                     tNumList.Insert(0, rotNum);
                 }
             }
-            else if (leftList[i] == -91 && i == 0)
+            else if (leftList[i] == Const.HUGO_MINUS && i == 0)
             {
                 rotNum *= -1;
                 tNumList.Insert(0, rotNum);
                 rotNum = 0;
                 crot = 0;
             }
-            else if (leftList[i] == -91 && leftList[i - 1] == -94)
+            else if (leftList[i] == Const.HUGO_MINUS && leftList[i - 1] == Const.HUGO_EQUAL)
             {
                 rotNum *= -1;
                 tNumList.Insert(0, rotNum);
@@ -1544,7 +1544,7 @@ public class GameMgr : MonoBehaviour
         string rightStr = string.Empty;
         for (int i = rightFirstIndex; i < inputArray.Length; i++)
         {
-            if (panels[i] == -91)
+            if (panels[i] == Const.HUGO_MINUS)
             {
                 rightStr += "-";
             }
@@ -1591,16 +1591,16 @@ public class GameMgr : MonoBehaviour
 
             int tValue = 0;
             int minValue = 1;
-            if (lastVal == -92) { minValue = 2; }
+            if (lastVal == Const.HUGO_MULTI) { minValue = 2; }
             tValue = UnityEngine.Random.Range(minValue, tempMax);
             calcList.Add(tValue);
             for (int i = 0; i < tOpeNum; i++)
             {
                 List<int> tempList = new List<int>();
-                if(selHugoArray[0] == 1) { tempList.Add(-90); }
-                if (selHugoArray[1] == 1) { tempList.Add(-91); }
-                if (selHugoArray[2] == 1 && lastVal2 != 1) { tempList.Add(-92); }
-                if (selHugoArray[3] == 1 && calcList[calcList.Count - 1] != 0) { tempList.Add(-93); }
+                if(selHugoArray[0] == 1) { tempList.Add(Const.HUGO_PLUS); }
+                if (selHugoArray[1] == 1) { tempList.Add(Const.HUGO_MINUS); }
+                if (selHugoArray[2] == 1 && lastVal2 != 1) { tempList.Add(Const.HUGO_MULTI); }
+                if (selHugoArray[3] == 1 && calcList[calcList.Count - 1] != 0) { tempList.Add(Const.HUGO_DIV); }
 
                 if (tempList.Count == 0)
                 {
@@ -1610,13 +1610,13 @@ public class GameMgr : MonoBehaviour
 
                 int ope = tempList[UnityEngine.Random.Range(0, tempList.Count)];
                 int tValue2 = 0;
-                if (ope == -92)
+                if (ope == Const.HUGO_MULTI)
                 {
                     tValue2 = UnityEngine.Random.Range(minValue, tempMax);
                 }
-                else if (ope == -93)
+                else if (ope == Const.HUGO_DIV)
                 {
-                    tValue2 = -95;
+                    tValue2 = Const.HUGO_DIV_NUM;
                 }
                 else
                 {
@@ -1633,7 +1633,7 @@ public class GameMgr : MonoBehaviour
                 int dVal = 0;
                 for (int i = 0; i < calcList.Count - 2; i += 2)
                 {
-                    if (calcList[i + 1] == -93)
+                    if (calcList[i + 1] == Const.HUGO_DIV)
                     {
                         if (dVal == 0)
                         {
@@ -1666,7 +1666,7 @@ public class GameMgr : MonoBehaviour
 
                         dVal = dVal / tValue;
                     }
-                    else if (calcList[i + 1] == -92)
+                    else if (calcList[i + 1] == Const.HUGO_MULTI)
                     {
                         dVal *= calcList[i + 2];
                     }
@@ -1703,7 +1703,7 @@ public class GameMgr : MonoBehaviour
                 int calcCount = 0;
                 for (int i = 0; i < calcList.Count; i++)
                 {
-                    if (calcList[i] == -90 || calcList[i] == -91 || calcList[i] == -92 || calcList[i] == -93)
+                    if (calcList[i] == Const.HUGO_PLUS || calcList[i] == Const.HUGO_MINUS || calcList[i] == Const.HUGO_MULTI || calcList[i] == Const.HUGO_DIV)
                     {
                         calcCount++;
                     }
@@ -1716,7 +1716,7 @@ public class GameMgr : MonoBehaviour
                 if (calcCount + calcLeftVal.ToString().Length + 1 <= 10)
                 {
                     flg = true;
-                    calcList.Add(-94);
+                    calcList.Add(Const.HUGO_EQUAL);
                     calcList.Add(calcLeftVal);
                 }
                 else
@@ -1745,7 +1745,7 @@ public class GameMgr : MonoBehaviour
                 {
                     if (calcVal < 0)
                     {
-                        testList.Add(-91);
+                        testList.Add(Const.HUGO_MINUS);
                         calcVal *= -1;
                     }
                     else if (j != 1)
@@ -1775,15 +1775,15 @@ public class GameMgr : MonoBehaviour
             flg = true;
             for (int i = 0; i < tempList.Count - 2; i++)
             {
-                if (tempList[i + 1] == -92 || tempList[i + 1] == -93)
+                if (tempList[i + 1] == Const.HUGO_MULTI || tempList[i + 1] == Const.HUGO_DIV)
                 {
                     flg = false;
                     int tempValue = 0;
-                    if (tempList[i + 1] == -92)
+                    if (tempList[i + 1] == Const.HUGO_MULTI)
                     {
                         tempValue = tempList[i] * tempList[i + 2];
                     }
-                    else if (tempList[i + 1] == -93)
+                    else if (tempList[i + 1] == Const.HUGO_DIV)
                     {
                         if (tempList[i] % tempList[i + 2] != 0)
                         {
@@ -1804,11 +1804,11 @@ public class GameMgr : MonoBehaviour
         int rVal = tempList[0];
         for (int i = 0; i < tempList.Count - 2; i += 2)
         {
-            if (tempList[i + 1] == -90)
+            if (tempList[i + 1] == Const.HUGO_PLUS)
             {
                 rVal += tempList[i + 2];
             }
-            else if (tempList[i + 1] == -91)
+            else if (tempList[i + 1] == Const.HUGO_MINUS)
             {
                 rVal -= tempList[i + 2];
             }

@@ -48,8 +48,8 @@ public class SoundMgr : MonoBehaviour {
 
     public void initAction()
     {
-        seKbn = PlayerPrefs.GetInt("DATA_SE", 0);
-        bgmKbn = PlayerPrefs.GetInt("DATA_BGM", 0);
+        seKbn = PlayerPrefs.GetInt(Const.DATA_SE, 0);
+        bgmKbn = PlayerPrefs.GetInt(Const.DATA_BGM, 0);
         audioSources = GetComponents<AudioSource>();     //AudioSource配列に全AudioSourceコンポーネントを保存する
     }
 
@@ -58,10 +58,10 @@ public class SoundMgr : MonoBehaviour {
         // Any key other than SE or BGM saves nothing.
         if(kbn=="SE")
         {
-            PlayerPrefs.SetInt("DATA_SE", seKbn);
+            PlayerPrefs.SetInt(Const.DATA_SE, seKbn);
         }else if(kbn=="BGM")
         {
-            PlayerPrefs.SetInt("DATA_BGM", bgmKbn);
+            PlayerPrefs.SetInt(Const.DATA_BGM, bgmKbn);
         }      
     }
 
@@ -84,7 +84,7 @@ public class SoundMgr : MonoBehaviour {
     {
         if(bgmKbn==1)return;
 
-        AudioSource audioSource = audioSources[0];                  //配列のAudioSourceを代入
+        AudioSource audioSource = audioSources[GAME_BGM];                  //配列のAudioSourceを代入
         // Checking isPlaying keeps repeated calls from restarting the track.
         if (!audioSource.isPlaying)audioSource.Play();
     }

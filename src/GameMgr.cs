@@ -120,9 +120,7 @@ public class GameMgr : MonoBehaviour
     private Sequence tSeq;
 
     private void setAd() {
-        string ad_unit_id_android = string.Empty;
-
-        ad_unit_id_android = "YOUR_BANNER_AD_UNIT_ID";
+        string ad_unit_id_android = "YOUR_BANNER_AD_UNIT_ID";
 
         BannerView bv = new BannerView(ad_unit_id_android
                             , AdSize.Banner, AdPosition.Bottom);
@@ -667,7 +665,7 @@ public class GameMgr : MonoBehaviour
         }
 
         /* Twitter用をキャプチャする */
-        StartCoroutine(Captcha());
+        StartCoroutine(Capture());
 
         inputIndex = 0;
         settingLayer.gameObject.transform.localPosition = new Vector2(-700, 0);
@@ -1156,8 +1154,7 @@ public class GameMgr : MonoBehaviour
 
     IEnumerator panelAction(int pushIndex)
     {
-        int index = pushIndex;
-        PanelMgr tPanelMgr = panelMgrArray[index];
+        PanelMgr tPanelMgr = panelMgrArray[pushIndex];
         tPanelMgr.panelBtn.gameObject.SetActive(false);
 
         if (!tPanelMgr.isSel)
@@ -1182,7 +1179,7 @@ public class GameMgr : MonoBehaviour
 
             float moveTime = 1f;
             tPanelMgr.gameObject.transform.DOMove(boxImgs[inputIndex].gameObject.transform.position, moveTime).SetEase(Ease.InOutSine);
-            inputArray[inputIndex] = index;
+            inputArray[inputIndex] = pushIndex;
             int nextIndex = -1;
             for (int i = inputIndex; i < inputIndex + inputArray.Length; i++)
             {
@@ -1247,7 +1244,7 @@ public class GameMgr : MonoBehaviour
             int armIndex = -1;
             for (int i = 0; i < inputArray.Length; i++)
             {
-                if (inputArray[i] == index)
+                if (inputArray[i] == pushIndex)
                 {
                     armIndex = i;
                     break;
@@ -1267,7 +1264,7 @@ public class GameMgr : MonoBehaviour
                 if (panelLaneIndexArray[i] == -1)
                 {
                     tempIndex = i;
-                    panelLaneIndexArray[i] = index;
+                    panelLaneIndexArray[i] = pushIndex;
                     break;
                 }
             }
@@ -1291,7 +1288,7 @@ public class GameMgr : MonoBehaviour
 
             inputIndex = armIndex;
 
-            Image backArmImg = backArmImgs[index];
+            Image backArmImg = backArmImgs[pushIndex];
             Vector3 targetV = tPanelMgr.gameObject.transform.localPosition;
             backArmImg.gameObject.SetActive(true);
 
@@ -1727,14 +1724,14 @@ public class GameMgr : MonoBehaviour
         }
 
 
-        List<int> testList = new List<int>();
+        List<int> boxList = new List<int>();
 
         for (int i = 0; i < calcList.Count; i++)
         {
             // 記号は奇数番目（答えが記号のコードと同じ値のこともある）
             if (i % 2 == 1)
             {
-                testList.Add(calcList[i]);
+                boxList.Add(calcList[i]);
             }
             else
             {
@@ -1745,24 +1742,24 @@ public class GameMgr : MonoBehaviour
                 {
                     if (calcVal < 0)
                     {
-                        testList.Add(Const.HUGO_MINUS);
+                        boxList.Add(Const.HUGO_MINUS);
                         calcVal *= -1;
                     }
                     else if (j != 1)
                     {
                         int tempUpper = (int)Mathf.Pow(10, j - 1);
-                        testList.Add(calcVal / tempUpper);
+                        boxList.Add(calcVal / tempUpper);
                         calcVal = calcVal % tempUpper;
                     }
                     else
                     {
-                        testList.Add(calcVal % 10);
+                        boxList.Add(calcVal % 10);
                     }
                 }
             }
         }
 
-        return testList;
+        return boxList;
     }
 
     private int calcLeft(List<int> list)
@@ -1842,7 +1839,7 @@ public class GameMgr : MonoBehaviour
         RequestInterstitial();
     }
 
-    IEnumerator Captcha()
+    IEnumerator Capture()
     {
         // RenderTextureを作成
         rt = new RenderTexture(512, 512, 24, RenderTextureFormat.ARGB32, RenderTextureReadWrite.Default);
@@ -1873,7 +1870,7 @@ public class GameMgr : MonoBehaviour
         Destroy(tex);
 
         string filename = Application.persistentDataPath + "/calcfactory.png";
-        System.IO.File.Delete(filename);
+        File.Delete(filename);
         File.WriteAllBytes(filename, bytes);
 
         // 残りの設定

@@ -16,11 +16,11 @@ public class testCaptcha : MonoBehaviour {
 	void Update () {
         //Aキーを押すとキャプチャする
         if (Input.GetKeyDown(KeyCode.A)){
-            StartCoroutine(Captcha());
+            StartCoroutine(Capture());
         }
     }
 
-    IEnumerator Captcha()
+    IEnumerator Capture()
     {
   
         rt = new RenderTexture(640, 640, 24);
@@ -34,17 +34,17 @@ public class testCaptcha : MonoBehaviour {
         // Waiting for the end of the frame lets the camera render into rt before ReadPixels copies
         // from the active render texture.
         yield return new WaitForEndOfFrame();
-        Texture2D tex = new Texture2D((rt).width, (rt).height, TextureFormat.ARGB32, false);
+        Texture2D tex = new Texture2D(rt.width, rt.height, TextureFormat.ARGB32, false);
         RenderTexture.active = rt;
-        tex.ReadPixels(new Rect(0, 0, (rt).width, (rt).height), 0, 0);
+        tex.ReadPixels(new Rect(0, 0, rt.width, rt.height), 0, 0);
         tex.Apply();
         byte[] bytes = tex.EncodeToPNG();
         Object.Destroy(tex);
         System.DateTime thisDay = System.DateTime.Now;
         // Names hold the month, day and time to the second but no year, so two captures in the
         // same second write to one file.
-        string aaa = thisDay.ToString("MMddHHmmss");
-        string filename = Application.persistentDataPath + "/SS/" + aaa + ".png";
+        string dateStr = thisDay.ToString("MMddHHmmss");
+        string filename = Application.persistentDataPath + "/SS/" + dateStr + ".png";
         System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(filename));
         System.IO.File.WriteAllBytes(filename, bytes);
         cam.targetTexture = null;
